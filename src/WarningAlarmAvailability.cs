@@ -1,6 +1,6 @@
 public enum WarningAlarmAvailability
 {
-	Standby,
+	StandbyMode,
 	RunMode,
 	/// <summary>
 	/// Covers availability in both Standby and RunMode.

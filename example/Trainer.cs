@@ -1,0 +1,211 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Text;
+using UnityEngine;
+
+/// <summary>
+/// The host's part: loads the scenes, runs the frames, takes typed commands and prints the screen.
+/// </summary>
+public class Trainer
+{
+	public const float frameTime = 0.02f;
+
+	public TextWriter output;
+	public DeviceScene device;
+	public bool quit;
+	int soundsShown;
+
+	public Trainer(TextWriter output)
+	{
+		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+		this.output = output;
+		Debug.output = output;
+		Application.quitRequested = false;
+		Input.mousePosition = Vector3.zero;
+		Input.mouseButton = false;
+		Input.mouseButtonBefore = false;
+		Input.touches = new Touch[0];
+		Player.time = 0;
+		Player.scenes[0] = DeviceScene.BuildTitle;
+		Player.scenes[1] = () => device = DeviceScene.Build();
+	}
+
+	// Shows the title, then runs until the device scene is loaded and shows it.
+	public void Start()
+	{
+		Player.LoadNow(0);
+		Frames(1);
+		output.Write(Screen());
+		while (Player.loadedScene == 0 && !quit)
+		{
+			Frames(1);
+		}
+		Frames(1);
+		output.Write(Screen());
+	}
+
+	public void Frames(int count)
+	{
+		for (int a = 0; a < count && !quit; a++)
+		{
+			Player.Frame(frameTime);
+			if (Application.quitRequested)
+			{
+				quit = true;
+			}
+		}
+	}
+
+	void Wait(float seconds)
+	{
+		Frames(Mathf.RoundToInt(seconds / frameTime));
+	}
+
+	void PointAt(Vector3 position)
+	{
+		Input.mousePosition = new Vector3(position.x, position.y, 0);
+	}
+
+	// Points at the spot, holds the mouse button for the seconds given, then releases it; one more
+	// frame draws what the release changed.
+	void Hold(Vector3 position, float seconds)
+	{
+		PointAt(position);
+		Input.mouseButton = true;
+		Frames(Mathf.Max(1, Mathf.RoundToInt(seconds / frameTime)));
+		Input.mouseButton = false;
+		Frames(2);
+	}
+
+	// Returns false once the program has quit.
+	public bool Run(string line)
+	{
+		string[] words = line.Trim().Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+		if (words.Length == 0)
+		{
+			return !quit;
+		}
+		output.WriteLine("> " + line.Trim());
+		string rest = line.Trim().Substring(words[0].Length).Trim();
+		switch (words[0])
+		{
+			case "wait":
+				Wait(Number(words, 1, 0));
+				break;
+			case "press":
+				Hold(DeviceScene.buttonCenters[(int)Number(words, 1, 0)], Number(words, 2, 0.1f));
+				break;
+			case "hover":
+				PointAt(words.Length > 1 ? DeviceScene.buttonCenters[(int)Number(words, 1, 0)] : Vector3.zero);
+				Frames(1);
+				break;
+			case "click":
+				Click(rest);
+				break;
+			case "key":
+				if (rest == "escape")
+				{
+					Input.keysUp.Add(KeyCode.Escape);
+				}
+				Frames(1);
+				break;
+			default:
+				output.WriteLine("unknown command: " + words[0]);
+				return !quit;
+		}
+		output.Write(Screen());
+		return !quit;
+	}
+
+	static float Number(string[] words, int index, float fallback)
+	{
+		return words.Length > index ? float.Parse(words[index], CultureInfo.InvariantCulture) : fallback;
+	}
+
+	// Clicks the on-screen button drawn now whose style is the label or whose text starts with it.
+	void Click(string label)
+	{
+		foreach (GUIDrawn d in GUI.drawn.ToArray())
+		{
+			if (d.style != null && (d.style == label || (d.text != "" && d.text.StartsWith(label))))
+			{
+				Hold(new Vector3(d.rect.x + d.rect.width * 0.5f, UnityEngine.Screen.height - d.rect.y - d.rect.height * 0.5f, 0), frameTime);
+				return;
+			}
+		}
+		output.WriteLine("no button " + label);
+	}
+
+	public string Screen()
+	{
+		StringBuilder s = new StringBuilder();
+		s.AppendLine("time " + Player.time.ToString("0.00") + " s");
+		if (quit)
+		{
+			s.AppendLine("quit");
+			return s.ToString();
+		}
+		foreach (GUIDrawn d in GUI.drawn)
+		{
+			string what = d.texture != null ? "texture " + d.texture.name : "button " + d.style + (d.text != "" ? " \"" + d.text + "\"" : "");
+			s.AppendLine(what + " " + d.rect + (d.enabled ? "" : " disabled") + (d.color.a < 1f ? " faded" : ""));
+		}
+		if (device == null)
+		{
+			return s.ToString();
+		}
+		Display3D view = device.display;
+		string light = "on";
+		if (view.displayLightRenderer.material == view.lightMaterials[0])
+		{
+			light = "off";
+		}
+		else if (view.lightMaterials[1].GetColor("_MainColor").r == view.displayBrightness[0].r)
+		{
+			light = "dimmed";
+		}
+		s.AppendLine("display light " + light);
+		List<Bitmap> shown = new List<Bitmap>();
+		foreach (Bitmap b in device.elements)
+		{
+			if (b.GetComponent<Renderer>().enabled && b.gameObject.activeInHierarchy)
+			{
+				shown.Add(b);
+			}
+		}
+		// Later elements sit nearer, so they are drawn over the earlier ones.
+		shown.Sort((a, b) => b.transform.localPosition.z.CompareTo(a.transform.localPosition.z));
+		foreach (Bitmap b in shown)
+		{
+			s.Append("  " + device.elementNames[b]);
+			Texture texture = b.GetComponent<Renderer>().material.mainTexture;
+			if (texture != null)
+			{
+				s.Append(" [" + texture.name + "]");
+			}
+			TextMesh text = b.GetComponent<TextMesh>();
+			if (text != null)
+			{
+				s.Append(" \"" + text.text + "\" " + text.color);
+			}
+			if (b.isAnimatedFadeInOut)
+			{
+				s.Append(" " + b.GetComponent<Renderer>().material.GetColor("_MainColor"));
+			}
+			if (b.id == -25)
+			{
+				s.Append(" width " + b.transform.localScale.x);
+			}
+			s.AppendLine();
+		}
+		int sounds = device.audioSource.plays - soundsShown;
+		soundsShown = device.audioSource.plays;
+		if (sounds > 0)
+		{
+			s.AppendLine("beeps started " + sounds);
+		}
+		return s.ToString();
+	}
+}
