@@ -22,6 +22,8 @@ public class Trainer
 		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 		this.output = output;
 		Debug.output = output;
+		// A new start reads the saved settings from the file again.
+		PlayerPrefs.UseFile(PlayerPrefs.file);
 		Application.quitRequested = false;
 		Input.mousePosition = Vector3.zero;
 		Input.mouseButton = false;

@@ -187,6 +187,7 @@ public class MenuLogic : MonoBehaviour
 		// are then written back so every key exists afterwards.
 		LoadDeviceSettingsDefault();
 		SaveDeviceSettingsDefault();
+		newDeviceSettings = currentDeviceSettings;
 
 		currentMenu = 0;
 		currentMenuChanging = false;
