@@ -106,6 +106,9 @@ public class Trainer
 			case "click":
 				Click(rest);
 				break;
+			case "clip":
+				Hold(DeviceScene.clipCenter, frameTime);
+				break;
 			case "key":
 				if (rest == "escape")
 				{
@@ -202,6 +205,31 @@ public class Trainer
 			}
 			s.AppendLine();
 		}
+		s.AppendLine("camera fov " + Camera.main.fieldOfView.ToString("0.##") + ", angles " + device.rotationCenter.localEulerAngles + ", shake " + (device.rotationCenter.position - device.rotationCenterStart) + (view.mirrorStuff.activeSelf ? ", mirror shown" : ", mirror hidden"));
+		for (int i = 0; i < device.fluidObjects.Length; i++)
+		{
+			if (device.fluidObjects[i].activeSelf)
+			{
+				s.AppendLine(device.fluidObjects[i].name + ", tubing " + (device.menuLogic.tubingClamped ? "clamped" : "open"));
+			}
+		}
+		for (int i = 0; i < device.hands.hand.Length; i++)
+		{
+			Animation animation = device.hands.hand[i].GetComponent<Animation>();
+			AnimationState clip = animation[animation.playing];
+			Renderer renderer = device.hands.handRenderer[i];
+			s.AppendLine(device.hands.hand[i].name + " " + (clip == null ? "-" : clip.name + " " + clip.normalizedTime.ToString("0.00")) + (renderer.enabled ? " shown " : " hidden ") + renderer.materials[1].color.a.ToString("0.00"));
+		}
+		s.Append("lit buttons");
+		for (int i = 0; i < device.menuLogic.deviceButtons.Length; i++)
+		{
+			if (device.menuLogic.deviceButtons[i].GetComponent<Renderer>().material.GetColor("_ButtonColor").b == ((Color)device.menuLogic.buttonColorActive).b)
+			{
+				s.Append(" " + i);
+			}
+		}
+		s.AppendLine();
+		s.AppendLine("beeper volume " + device.audioSource.volume.ToString("0.00"));
 		int sounds = device.audioSource.plays - soundsShown;
 		soundsShown = device.audioSource.plays;
 		if (sounds > 0)

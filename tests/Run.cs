@@ -51,6 +51,13 @@ public class Run : IDisposable
 		return Type("press 4", "wait 6.1");
 	}
 
+	// From off to the standby view, continuing the patient.
+	public string Standby()
+	{
+		PowerOn();
+		return Type("press 0");
+	}
+
 	public void Dispose()
 	{
 		File.Delete(prefsFile);
