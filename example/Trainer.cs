@@ -106,6 +106,13 @@ public class Trainer
 			case "click":
 				Click(rest);
 				break;
+			case "drag":
+				Drag(Number(words, 1, 0), Number(words, 2, 0));
+				break;
+			case "scroll":
+				Input.axes["Mouse ScrollWheel"] = Number(words, 1, 0);
+				Frames(1);
+				break;
 			case "clip":
 				Hold(DeviceScene.clipCenter, frameTime);
 				break;
@@ -127,6 +134,22 @@ public class Trainer
 	static float Number(string[] words, int index, float fallback)
 	{
 		return words.Length > index ? float.Parse(words[index], CultureInfo.InvariantCulture) : fallback;
+	}
+
+	// Presses on the view icon and moves the mouse by dx and dy pixels over ten frames, then lets go.
+	void Drag(float dx, float dy)
+	{
+		PointAt(new Vector3(UnityEngine.Screen.width * 0.5f - 160, 48, 0));
+		Input.mouseButton = true;
+		Frames(1);
+		for (int a = 0; a < 10; a++)
+		{
+			Input.axes["Mouse X"] = dx * 0.01f;
+			Input.axes["Mouse Y"] = dy * 0.01f;
+			Frames(1);
+		}
+		Input.mouseButton = false;
+		Frames(2);
 	}
 
 	// Clicks the on-screen button drawn now whose style is the label or whose text starts with it.
@@ -205,6 +228,7 @@ public class Trainer
 			}
 			s.AppendLine();
 		}
+		s.AppendLine("display texture " + device.displayScreen.material.mainTexture.name);
 		s.AppendLine("camera fov " + Camera.main.fieldOfView.ToString("0.##") + ", angles " + device.rotationCenter.localEulerAngles + ", shake " + (device.rotationCenter.position - device.rotationCenterStart) + (view.mirrorStuff.activeSelf ? ", mirror shown" : ", mirror hidden"));
 		for (int i = 0; i < device.fluidObjects.Length; i++)
 		{

@@ -92,6 +92,12 @@ namespace UnityEngine
 		{
 			return (float)Math.Sin(f);
 		}
+
+		// Two decimals at most, and no minus sign on a value that rounds to zero.
+		internal static string Text(float f)
+		{
+			return ((float)Math.Round(f, 2) + 0f).ToString("0.##", System.Globalization.CultureInfo.InvariantCulture);
+		}
 	}
 
 	public struct Vector2
@@ -132,7 +138,7 @@ namespace UnityEngine
 
 		public override string ToString()
 		{
-			return "(" + x.ToString("0.##") + ", " + y.ToString("0.##") + ")";
+			return "(" + Mathf.Text(x) + ", " + Mathf.Text(y) + ")";
 		}
 	}
 
@@ -202,7 +208,7 @@ namespace UnityEngine
 
 		public override string ToString()
 		{
-			return "(" + x.ToString("0.##") + ", " + y.ToString("0.##") + ", " + z.ToString("0.##") + ")";
+			return "(" + Mathf.Text(x) + ", " + Mathf.Text(y) + ", " + Mathf.Text(z) + ")";
 		}
 	}
 
