@@ -7,6 +7,10 @@ public static class Program
 {
 	public static void Main(string[] args)
 	{
+		if (args.Length > 0 && args[0] == "android")
+		{
+			UnityEngine.Application.platform = UnityEngine.RuntimePlatform.Android;
+		}
 		Trainer trainer = new Trainer(Console.Out);
 		trainer.Start();
 		string line;

@@ -15,6 +15,7 @@ public class Trainer
 	public TextWriter output;
 	public DeviceScene device;
 	public bool quit;
+	public bool touchMode;
 	int soundsShown;
 
 	public Trainer(TextWriter output)
@@ -29,6 +30,8 @@ public class Trainer
 		Input.mouseButton = false;
 		Input.mouseButtonBefore = false;
 		Input.touches = new Touch[0];
+		Input.acceleration = new Vector3(0, 0, -1);
+		touchMode = Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer;
 		Player.time = 0;
 		Player.scenes[0] = DeviceScene.BuildTitle;
 		Player.scenes[1] = () => device = DeviceScene.Build();
@@ -97,7 +100,14 @@ public class Trainer
 				Wait(Number(words, 1, 0));
 				break;
 			case "press":
-				Hold(DeviceScene.buttonCenters[(int)Number(words, 1, 0)], Number(words, 2, 0.1f));
+				if (touchMode)
+				{
+					TouchPress(words);
+				}
+				else
+				{
+					Hold(DeviceScene.buttonCenters[(int)Number(words, 1, 0)], Number(words, 2, 0.1f));
+				}
 				break;
 			case "hover":
 				PointAt(words.Length > 1 ? DeviceScene.buttonCenters[(int)Number(words, 1, 0)] : Vector3.zero);
@@ -107,7 +117,21 @@ public class Trainer
 				Click(rest);
 				break;
 			case "drag":
-				Drag(Number(words, 1, 0), Number(words, 2, 0));
+				if (touchMode)
+				{
+					Move(new Vector3(300, 800, 0), new Vector3(300 + Number(words, 1, 0), 800 + Number(words, 2, 0), 0), false);
+				}
+				else
+				{
+					Drag(Number(words, 1, 0), Number(words, 2, 0));
+				}
+				break;
+			case "pinch":
+				Move(new Vector3(860, 900, 0), new Vector3(1060 + Number(words, 1, 0), 900, 0), true);
+				break;
+			case "tilt":
+				Input.acceleration = new Vector3(Number(words, 1, 0), Number(words, 2, 0), Number(words, 3, 0));
+				Frames(1);
 				break;
 			case "scroll":
 				Input.axes["Mouse ScrollWheel"] = Number(words, 1, 0);
@@ -134,6 +158,55 @@ public class Trainer
 	static float Number(string[] words, int index, float fallback)
 	{
 		return words.Length > index ? float.Parse(words[index], CultureInfo.InvariantCulture) : fallback;
+	}
+
+	// Touch mode: one or two fingers on device buttons N and M for S seconds; seconds are written
+	// with a decimal point, as in "press 4 3.0".
+	void TouchPress(string[] words)
+	{
+		int fingers = words.Length > 2 && !words[2].Contains(".") ? 2 : 1;
+		Touch[] touches = new Touch[fingers];
+		for (int a = 0; a < fingers; a++)
+		{
+			Vector3 center = DeviceScene.buttonCenters[(int)Number(words, a + 1, 0)];
+			touches[a].position = new Vector2(center.x, center.y);
+		}
+		Touch(touches);
+		Frames(Mathf.Max(1, Mathf.RoundToInt(Number(words, fingers + 1, 0.1f) / frameTime)));
+		Touch(new Touch[0]);
+		Frames(2);
+	}
+
+	// The first touch also acts as the mouse, as Unity does by default.
+	void Touch(Touch[] touches)
+	{
+		Input.touches = touches;
+		Input.mouseButton = touches.Length > 0;
+		if (touches.Length > 0)
+		{
+			PointAt(touches[0].position);
+		}
+	}
+
+	// Moves the last finger from one spot to another over ten frames; with pinch, a first finger
+	// rests at the start point.
+	void Move(Vector3 from, Vector3 to, bool pinch)
+	{
+		Touch[] touches = new Touch[pinch ? 2 : 1];
+		touches[0].position = new Vector2(from.x, from.y);
+		for (int a = 0; a <= 10; a++)
+		{
+			Vector3 at = from + (to - from) * (a / 10f);
+			if (pinch)
+			{
+				at = new Vector3(1060, 900, 0) + (to - new Vector3(1060, 900, 0)) * (a / 10f);
+			}
+			touches[touches.Length - 1].position = new Vector2(at.x, at.y);
+			Touch(touches);
+			Frames(1);
+		}
+		Touch(new Touch[0]);
+		Frames(2);
 	}
 
 	// Presses on the view icon and moves the mouse by dx and dy pixels over ten frames, then lets go.

@@ -14,11 +14,11 @@ public class Run : IDisposable
 	public Trainer trainer;
 	public string prefsFile = Path.GetTempFileName();
 
-	public Run()
+	public Run(RuntimePlatform platform = RuntimePlatform.LinuxPlayer)
 	{
 		File.Delete(prefsFile);
 		PlayerPrefs.UseFile(prefsFile);
-		Application.platform = RuntimePlatform.LinuxPlayer;
+		Application.platform = platform;
 		string folder = AppContext.BaseDirectory;
 		while (!Directory.Exists(Path.Combine(folder, "Assets")))
 		{
