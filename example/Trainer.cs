@@ -137,6 +137,11 @@ public class Trainer
 				Input.axes["Mouse ScrollWheel"] = Number(words, 1, 0);
 				Frames(1);
 				break;
+			case "convert":
+				// As one drops the tool into a scene in the editor: it converts at its start.
+				new GameObject("convert images").AddComponent<Convert_Images>();
+				Frames(1);
+				break;
 			case "clip":
 				Hold(DeviceScene.clipCenter, frameTime);
 				break;
