@@ -119,7 +119,7 @@ public class Trainer
 			case "drag":
 				if (touchMode)
 				{
-					Move(new Vector3(300, 800, 0), new Vector3(300 + Number(words, 1, 0), 800 + Number(words, 2, 0), 0), false);
+					Move(new Touch[1], new Vector3(300, 800, 0), new Vector3(300 + Number(words, 1, 0), 800 + Number(words, 2, 0), 0));
 				}
 				else
 				{
@@ -127,7 +127,7 @@ public class Trainer
 				}
 				break;
 			case "pinch":
-				Move(new Vector3(860, 900, 0), new Vector3(1060 + Number(words, 1, 0), 900, 0), true);
+				Pinch(Number(words, 1, 0));
 				break;
 			case "tilt":
 				Input.acceleration = new Vector3(Number(words, 1, 0), Number(words, 2, 0), Number(words, 3, 0));
@@ -193,25 +193,26 @@ public class Trainer
 		}
 	}
 
-	// Moves the last finger from one spot to another over ten frames; with pinch, a first finger
-	// rests at the start point.
-	void Move(Vector3 from, Vector3 to, bool pinch)
+	// Moves the last finger from one spot to another over ten frames; any other finger rests.
+	void Move(Touch[] touches, Vector3 from, Vector3 to)
 	{
-		Touch[] touches = new Touch[pinch ? 2 : 1];
-		touches[0].position = new Vector2(from.x, from.y);
 		for (int a = 0; a <= 10; a++)
 		{
 			Vector3 at = from + (to - from) * (a / 10f);
-			if (pinch)
-			{
-				at = new Vector3(1060, 900, 0) + (to - new Vector3(1060, 900, 0)) * (a / 10f);
-			}
 			touches[touches.Length - 1].position = new Vector2(at.x, at.y);
 			Touch(touches);
 			Frames(1);
 		}
 		Touch(new Touch[0]);
 		Frames(2);
+	}
+
+	// Two fingers on the background, the second moving d pixels away from the first.
+	void Pinch(float d)
+	{
+		Touch[] touches = new Touch[2];
+		touches[0].position = new Vector2(860, 900);
+		Move(touches, new Vector3(1060, 900, 0), new Vector3(1060 + d, 900, 0));
 	}
 
 	// Presses on the view icon and moves the mouse by dx and dy pixels over ten frames, then lets go.
@@ -268,7 +269,7 @@ public class Trainer
 		{
 			light = "off";
 		}
-		else if (view.lightMaterials[1].GetColor("_MainColor").r == view.displayBrightness[0].r)
+		else if (view.lightMaterials[1].GetColor("_MainColor").Equals(view.displayBrightness[0]))
 		{
 			light = "dimmed";
 		}
@@ -325,7 +326,7 @@ public class Trainer
 		s.Append("lit buttons");
 		for (int i = 0; i < device.menuLogic.deviceButtons.Length; i++)
 		{
-			if (device.menuLogic.deviceButtons[i].GetComponent<Renderer>().material.GetColor("_ButtonColor").b == ((Color)device.menuLogic.buttonColorActive).b)
+			if (device.menuLogic.deviceButtons[i].GetComponent<Renderer>().material.GetColor("_ButtonColor").Equals((Color)device.menuLogic.buttonColorActive))
 			{
 				s.Append(" " + i);
 			}

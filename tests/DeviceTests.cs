@@ -25,8 +25,7 @@ public class DeviceTests
 	public void ContinuingThePatientGoesStraightToStandby()
 	{
 		Run run = new Run();
-		run.PowerOn();
-		string standby = run.Type("press 0");
+		string standby = run.Standby();
 		Assert.Contains("  standby v1", standby);
 		Assert.Contains("  patient \"1\"", standby);
 	}
@@ -46,8 +45,7 @@ public class DeviceTests
 	public void TreatmentRunsWithFallingFlowAndStopsOnlyOnALongPowerHold()
 	{
 		Run run = new Run();
-		run.PowerOn();
-		run.Type("press 0");
+		run.Standby();
 		string running = run.Type("press 1");
 		Assert.Contains("  running v2 [Converted_006-00]", running);
 		Assert.Contains("  flow \"0\"", running);

@@ -6,8 +6,7 @@ public class SettingsTests
 	static Run Standby()
 	{
 		Run run = new Run();
-		run.PowerOn();
-		run.Type("press 0");
+		run.Standby();
 		return run;
 	}
 
