@@ -33,7 +33,6 @@ public class DeviceScene
 	public MenuLogic menuLogic;
 	public Display3D display;
 	public Hand_Controller hands;
-	public Beeper beeper;
 	public AudioSource audioSource;
 	public Renderer displayScreen;
 	public Transform rotationCenter;
@@ -89,7 +88,7 @@ public class DeviceScene
 		hands = new GameObject("hands").AddComponent<Hand_Controller>();
 		GameObject beeperObject = new GameObject("beeper");
 		audioSource = beeperObject.AddComponent<AudioSource>();
-		beeper = beeperObject.AddComponent<Beeper>();
+		Beeper beeper = beeperObject.AddComponent<Beeper>();
 		GameObject displayElements = new GameObject("display elements");
 		elementParent = displayElements.transform;
 

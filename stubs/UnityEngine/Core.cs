@@ -97,7 +97,7 @@ namespace UnityEngine
 
 		public void StartCoroutine(IEnumerator routine)
 		{
-			Player.StartCoroutine(this, routine);
+			Player.StartCoroutine(routine);
 		}
 	}
 

@@ -25,7 +25,6 @@ namespace UnityEngine
 
 		class Routine
 		{
-			public MonoBehaviour owner;
 			public IEnumerator body;
 			public double resumeAt;
 		}
@@ -125,10 +124,9 @@ namespace UnityEngine
 			}
 		}
 
-		public static void StartCoroutine(MonoBehaviour owner, IEnumerator body)
+		public static void StartCoroutine(IEnumerator body)
 		{
 			Routine r = new Routine();
-			r.owner = owner;
 			r.body = body;
 			routines.Add(r);
 			Step(r);
