@@ -605,7 +605,7 @@ public class MenuLogic : MonoBehaviour
 			{
 				if(isRunning && deviceState != 49 && deviceState != 50 && deviceState != 51) //Walk mode
 				{
-					if (deviceState == 23 || deviceState == 24 || deviceState == 26 || deviceState == 27 || deviceState == 29 || deviceState == 40 || deviceState == 42) //walk-> alarm -> alarm
+					if (deviceState == 23 || deviceState == 24 || deviceState == 26 || deviceState == 27 || deviceState == 29 || deviceState == 40 || deviceState == 41) //walk-> alarm -> alarm
 					{
 						// Holding the power button for more than 2 s in these running alarm states
 						// drops to standby alarm states; shorter presses do nothing here.

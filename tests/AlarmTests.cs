@@ -59,6 +59,7 @@ public class AlarmTests
 	[InlineData(true, "warnings", "406", "walk clamp alarm", "press 1", "running v2")]
 	[InlineData(false, "warnings", "406", "standby clamp alarm", "press 1", "standby v1")]
 	[InlineData(true, "warnings", "410", "clamp alarm 410", "press 0 2.5", "standby clamp alarm 410")]
+	[InlineData(true, "warnings", "410", "clamp alarm 410", "press 4 2.1", "standby clamp alarm 410")]
 	[InlineData(true, "alarms", "302", "alarm catheter removed", "press 4 2.1", "standby catheter removed")]
 	[InlineData(true, "alarms", "302", "alarm catheter removed", "press 0 2.5", "standby catheter removed")]
 	[InlineData(false, "alarms", "301", "alarm catheter detached", "press 1", "running v2")]
