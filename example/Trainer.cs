@@ -119,7 +119,7 @@ public class Trainer
 			case "drag":
 				if (touchMode)
 				{
-					Move(new Touch[1], new Vector3(300, 800, 0), new Vector3(300 + Number(words, 1, 0), 800 + Number(words, 2, 0), 0));
+					Move(new Touch[1], new Vector3(300, 800, 0), new Vector3(300 + Number(words, 1, 0), 800 + Number(words, 2, 0), 0), Number(words, 3, 0));
 				}
 				else
 				{
@@ -193,8 +193,9 @@ public class Trainer
 		}
 	}
 
-	// Moves the last finger from one spot to another over ten frames; any other finger rests.
-	void Move(Touch[] touches, Vector3 from, Vector3 to)
+	// Moves the last finger from one spot to another over ten frames and holds it there for the
+	// seconds given; any other finger rests.
+	void Move(Touch[] touches, Vector3 from, Vector3 to, float hold)
 	{
 		for (int a = 0; a <= 10; a++)
 		{
@@ -203,6 +204,7 @@ public class Trainer
 			Touch(touches);
 			Frames(1);
 		}
+		Frames(Mathf.RoundToInt(hold / frameTime));
 		Touch(new Touch[0]);
 		Frames(2);
 	}
@@ -212,7 +214,7 @@ public class Trainer
 	{
 		Touch[] touches = new Touch[2];
 		touches[0].position = new Vector2(860, 900);
-		Move(touches, new Vector3(1060, 900, 0), new Vector3(1060 + d, 900, 0));
+		Move(touches, new Vector3(1060, 900, 0), new Vector3(1060 + d, 900, 0), 0);
 	}
 
 	// Presses on the view icon and moves the mouse by dx and dy pixels over ten frames, then lets go.

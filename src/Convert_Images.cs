@@ -37,6 +37,8 @@ public class Convert_Images : MonoBehaviour
 
 	void ConvertFile(string file, string path)
 	{
+		// Some systems list a subfolder's files with a backslash; resource paths take '/'.
+		file = file.Replace('\\', '/');
 		int index = file.LastIndexOf('/');
 		// Relative subfolder of the file, ending in '/'; files already in Converted/ are skipped.
 		string destinationpath = file.Substring(path.Length, index + 1 - path.Length);

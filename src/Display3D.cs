@@ -170,7 +170,7 @@ public class Display3D : MonoBehaviour {
 
 
 	/// <summary>
-	/// Only stores the delta; Update applies it while the mouse button is held.
+	/// Only stores the delta; Update applies it once while the mouse button is held.
 	/// </summary>
 	public void DragMe(Vector2 delta) {
 		isDraggingView = true;
@@ -245,6 +245,8 @@ public class Display3D : MonoBehaviour {
 					targetViewAngles = new Vector3(Mathf.Clamp(targetViewAngles.x + mouseDelta.y * 0.3f, -145, 15), targetViewAngles.y + mouseDelta.x * 0.3f, 0.0f);
 				} else {
 					targetViewAngles = new Vector3(Mathf.Clamp(targetViewAngles.x + mobileDragDelta.y * 0.3f, -145, 15), targetViewAngles.y + mobileDragDelta.x * 0.3f, 0.0f);
+					// A drag event comes only when the finger moves, so each delta is applied once.
+					mobileDragDelta = Vector2.zero;
 				}
 			}
 

@@ -8,6 +8,7 @@ public class Display_Upscale : MonoBehaviour {
 	public Renderer display;
 
 	private RenderTexture renderTexture;
+	private Material displayMaterial;
 
 	// Use this for initialization
 	void Start () {
@@ -23,11 +24,18 @@ public class Display_Upscale : MonoBehaviour {
 
 		// Reading .material gives this renderer its own material instance.
 		display.material.mainTexture = renderTexture;
+		displayMaterial = display.material;
 
 	}
 	
 	// Update is called once per frame
 	void Update () {
 	
+	}
+
+	// Neither the texture nor the material instance is freed with this component.
+	void OnDestroy () {
+		Destroy(renderTexture);
+		Destroy(displayMaterial);
 	}
 }

@@ -113,7 +113,7 @@ public class Hand_Controller : MonoBehaviour {
 	/// start.
 	/// </summary>
 	public void SetHand(int handIndex, int buttonNr, bool active, bool doLerp = true) {
-		animationDoLerp = true;
+		animationDoLerp = doLerp;
 		if (buttonNr >= 0) {
 			
 			handTargetShowPower[handIndex] = active? 1.0f : 0.65f;

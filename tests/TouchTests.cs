@@ -34,6 +34,8 @@ public class TouchTests
 		Assert.Contains("camera fov 9.12, angles (7.5, 15, 0)", run.Type("drag 100 -50", "wait 1"));
 		Assert.Contains("camera fov 8,", run.Type("pinch 100", "wait 6"));
 		Assert.Contains("camera fov 16.8,", run.Type("pinch -150", "wait 8"));
+		// A finger held still after dragging back turns the view no further.
+		Assert.Contains("angles (0, 0, 0)", run.Type("drag -100 50 1", "wait 1"));
 	}
 
 	[Fact]
