@@ -55,14 +55,14 @@ public class Bitmap : MonoBehaviour
 		}
 	}
 
-	Texture2D LoadTexture(int iid, int llanguage, string bbasepath)
+	Texture2D LoadTexture(int textureId, int languageCode, string basePath)
 	{
 		// Adding 1000 or 100 and dropping the first digit zero-pads, e.g. id 7, language 2 give
 		// "Converted_007-02"; ids of 1000 or more would lose a digit.
-		string nr = (1000 + iid).ToString();
+		string nr = (1000 + textureId).ToString();
 		// Ids of 600 and above are language-independent and always use language 00.
-		string language = (100 + ((iid < 600) ? llanguage : 0)).ToString();
-		string path = bbasepath + "Converted_" + nr.Substring(1) + "-" + language.Substring(1);
+		string language = (100 + ((textureId < 600) ? languageCode : 0)).ToString();
+		string path = basePath + "Converted_" + nr.Substring(1) + "-" + language.Substring(1);
 		Texture2D returnBitmap = (Texture2D)Resources.Load(path, typeof(Texture2D));
 		if (returnBitmap == null)
 		{

@@ -41,18 +41,18 @@ public class Convert_Images : MonoBehaviour
 		file = file.Replace('\\', '/');
 		int index = file.LastIndexOf('/');
 		// Relative subfolder of the file, ending in '/'; files already in Converted/ are skipped.
-		string destinationpath = file.Substring(path.Length, index + 1 - path.Length);
-		if (destinationpath != "Converted/")
+		string subfolder = file.Substring(path.Length, index + 1 - path.Length);
+		if (subfolder != "Converted/")
 		{
 			// File name without its four-character extension, used both as resource name and
 			// source of the output name.
-			string path4 = file.Substring(index + 1, file.Length - index - 1 - 4);
+			string fileName = file.Substring(index + 1, file.Length - index - 1 - 4);
 			// Only the first six characters are kept, so names must be at least six long and
 			// distinct in those six.
-			string path5 = "Converted_" + path4.Substring(0, 6);
+			string convertedName = "Converted_" + fileName.Substring(0, 6);
 			// Loading through Resources requires the folder to be a Resources folder and the
 			// texture to be readable.
-			Texture2D texture = (Texture2D)Resources.Load(destinationpath + path4, typeof(Texture2D));
+			Texture2D texture = (Texture2D)Resources.Load(subfolder + fileName, typeof(Texture2D));
 			Texture2D newTexture = new Texture2D(texture.width, texture.height);
 			Color32[] pixels32 = texture.GetPixels32();
 			for (int a = 0; a < pixels32.Length; a++)
@@ -66,7 +66,7 @@ public class Convert_Images : MonoBehaviour
 			newTexture.SetPixels32(pixels32);
 			newTexture.Apply();
 			byte[] bytes = newTexture.EncodeToPNG();
-			File.WriteAllBytes(Application.dataPath + "/" + folder + "/Converted/" + path5 + ".png", bytes);
+			File.WriteAllBytes(Application.dataPath + "/" + folder + "/Converted/" + convertedName + ".png", bytes);
 			Destroy(newTexture);
 		}
 	}

@@ -49,7 +49,7 @@ public class Display3D : MonoBehaviour {
 	private float shakeDuration = 3.0f;
 	private bool isShaking = false;
 	private float shakeTime;
-	private Vector3 roationCenterOrigPosition;
+	private Vector3 rotationCenterOrigPosition;
 	private float shakeTimer = 0.0f;
 
 	private int fluidMode = 0;
@@ -66,7 +66,7 @@ public class Display3D : MonoBehaviour {
 		viewAngles = rotationCenter.localEulerAngles;
 		targetViewAngles = viewAngles;
 
-		roationCenterOrigPosition = rotationCenter.position;
+		rotationCenterOrigPosition = rotationCenter.position;
 
 		cameraZoom = cameraDefaultZoom;
 		targetCameraZoom = cameraZoom;
@@ -277,7 +277,7 @@ public class Display3D : MonoBehaviour {
 					// with shakeTime 0.2 it is min(0.3, 1) = 0.3 before smoothing.
 					float shakePower = Mathf.SmoothStep(0.0f, 1.0f, Mathf.Min(Mathf.Clamp01(shakeTime * 1.5f), Mathf.Clamp01((shakeDuration - shakeTime) * 2.5f)));
 
-					rotationCenter.position = roationCenterOrigPosition + (Mathf.Sin(shakeTimer * 17.0f) * Mathf.Sin(shakeTimer * 5.0f) * Vector3.up * 0.2f + Mathf.Sin(shakeTimer * 8.0f) * Vector3.right * 0.15f) * shakePower;
+					rotationCenter.position = rotationCenterOrigPosition + (Mathf.Sin(shakeTimer * 17.0f) * Mathf.Sin(shakeTimer * 5.0f) * Vector3.up * 0.2f + Mathf.Sin(shakeTimer * 8.0f) * Vector3.right * 0.15f) * shakePower;
 					// Added after viewAngles is written this frame, so the wobble never feeds back
 					// into the orbit angles.
 					rotationCenter.localEulerAngles += (new Vector3(2.0f, 1.3f, 1.5f) * Mathf.Sin(shakeTimer * 13.0f) + new Vector3(-1.0f, -2.3f, -1.7f) * Mathf.Sin(shakeTimer * 7.0f)) * shakePower;
@@ -287,13 +287,13 @@ public class Display3D : MonoBehaviour {
 					// Mobile peaks at 0.3 of the desktop strength.
 					float shakePower = Mathf.SmoothStep(0.0f, 0.3f, Mathf.Min(Mathf.Clamp01(shakeTime * 1.5f), Mathf.Clamp01((shakeDuration - shakeTime) * 2.5f)));
 
-					rotationCenter.position = roationCenterOrigPosition + (Mathf.Sin(shakeTimer * 17.0f) * Mathf.Sin(shakeTimer * 5.0f) * Vector3.up * 0.2f + Mathf.Sin(shakeTimer * 8.0f) * Vector3.right * 0.15f) * shakePower;
+					rotationCenter.position = rotationCenterOrigPosition + (Mathf.Sin(shakeTimer * 17.0f) * Mathf.Sin(shakeTimer * 5.0f) * Vector3.up * 0.2f + Mathf.Sin(shakeTimer * 8.0f) * Vector3.right * 0.15f) * shakePower;
 					rotationCenter.localEulerAngles += (new Vector3(2.0f, 1.3f, 1.5f) * Mathf.Sin(shakeTimer * 13.0f) + new Vector3(-1.0f, -2.3f, -1.7f) * Mathf.Sin(shakeTimer * 7.0f)) * shakePower;
 
 				}
 			} else {
 				// Restores the position only; rotation is rewritten from viewAngles every frame.
-				rotationCenter.position = roationCenterOrigPosition;
+				rotationCenter.position = rotationCenterOrigPosition;
 				isShaking = false;
 			}
 		}
