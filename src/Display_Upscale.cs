@@ -33,7 +33,7 @@ public class Display_Upscale : MonoBehaviour {
 	
 	}
 
-	// Neither the texture nor the material instance is freed with this component.
+	// Unity frees neither the texture nor the material instance with this component.
 	void OnDestroy () {
 		Destroy(renderTexture);
 		Destroy(displayMaterial);

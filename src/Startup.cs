@@ -6,7 +6,7 @@ public class Startup : MonoBehaviour
 
     public Texture2D titlePicture;//titlebild snyggad upp lite
 
-    float waitTime = 0.2f;//f√∂rh√∂j f√∂r prod. s√• man hinner l√§sa
+    float waitTime = 0.2f;//förhöj för prod. så man hinner läsa
 
     void Start()
     {
