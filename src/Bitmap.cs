@@ -179,14 +179,12 @@ public class Bitmap : MonoBehaviour
 				// Values are rounded to the nearest 10, e.g. 34 shows 30 and 35 shows 40.
 				flow = Mathf.RoundToInt(menuLogic.currentFlow * 0.1f) * 10;
 			}
-			string s = flow.ToString();
-			transform.GetComponent<TextMesh>().text = s;
+			transform.GetComponent<TextMesh>().text = flow.ToString();
 		}
 		if (id == -6)
 		{
 			int fluid = Mathf.RoundToInt(menuLogic.totalFluid * 0.1f) * 10;
-			string s = fluid.ToString();
-			transform.GetComponent<TextMesh>().text = s;
+			transform.GetComponent<TextMesh>().text = fluid.ToString();
 			// Highlight colour is used while running with at least 10 measured and no shaking
 			// active.
 			transform.GetComponent<TextMesh>().color = menuLogic.currentMeasuredFluid >= 10 && menuLogic.shakingTime <= 0.01f && menuLogic.isRunning ? new Color32(245, 174, 69, 255) : new Color32(216, 224, 224, 255);
@@ -205,8 +203,7 @@ public class Bitmap : MonoBehaviour
 		if (id == -8)
 		{
 			int fluid = Mathf.RoundToInt(menuLogic.totalFluidHistory2 * 0.1f) * 10;
-			string s = fluid.ToString();
-			transform.GetComponent<TextMesh>().text = s;
+			transform.GetComponent<TextMesh>().text = fluid.ToString();
 		}
 		if (id == -9)
 		{
@@ -256,8 +253,7 @@ public class Bitmap : MonoBehaviour
 		}
 		if (id == -11)
 		{
-			string s = "1.01";
-			transform.GetComponent<TextMesh>().text = s;
+			transform.GetComponent<TextMesh>().text = "1.01";
 		}
 		if (id == -12)
 		{
