@@ -204,7 +204,7 @@ public class Trainer
 			Touch(touches);
 			Frames(1);
 		}
-		Frames(Mathf.RoundToInt(hold / frameTime));
+		Wait(hold);
 		Touch(new Touch[0]);
 		Frames(2);
 	}
